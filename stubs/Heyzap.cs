@@ -9,10 +9,7 @@ namespace Heyzap
         public const int FLAG_NO_OPTIONS = 0;
         public static bool gdprConsent;
 
-        public static void Start(string publisherId, int options)
-        {
-            HZInterstitialAd.loaded = true;
-        }
+        public static void Start(string publisherId, int options) => HZInterstitialAd.loaded = true;
 
         public static void SetGdprConsent(bool consent)
         {
@@ -29,10 +26,7 @@ namespace Heyzap
 
     public static class HZBannerAd
     {
-        public static void ShowWithOptions(HZBannerShowOptions options)
-        {
-            Console.WriteLine("[ad] banner shows at the " + options.Position);
-        }
+        public static void ShowWithOptions(HZBannerShowOptions options) => Console.WriteLine("[ad] banner shows at the " + options.Position);
     }
 
     public class HZInterstitialAd
@@ -41,15 +35,9 @@ namespace Heyzap
         internal static bool loaded;
         static AdDisplayListener listener;
 
-        public static void SetDisplayListener(AdDisplayListener l)
-        {
-            listener = l;
-        }
+        public static void SetDisplayListener(AdDisplayListener l) => listener = l;
 
-        public static bool IsAvailable()
-        {
-            return loaded;
-        }
+        public static bool IsAvailable() => loaded;
 
         public static void Show()
         {
@@ -65,10 +53,7 @@ namespace Heyzap
         static bool loaded;
         static AdDisplayListener listener;
 
-        public static void SetDisplayListener(AdDisplayListener l)
-        {
-            listener = l;
-        }
+        public static void SetDisplayListener(AdDisplayListener l) => listener = l;
 
         public static void Fetch()
         {
@@ -76,10 +61,7 @@ namespace Heyzap
             listener?.Invoke("available", null);
         }
 
-        public static bool IsAvailable()
-        {
-            return loaded;
-        }
+        public static bool IsAvailable() => loaded;
 
         public static void Show()
         {

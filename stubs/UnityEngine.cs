@@ -45,10 +45,7 @@ namespace UnityEngine
         /// <summary>Lets the given seconds of game time pass, a frame of Time.fixedDeltaTime at a time.</summary>
         public static void Run(float seconds)
         {
-            for (int n = (int)Math.Round(seconds / Time.fixedDeltaTime); n > 0; n--)
-            {
-                Frame();
-            }
+            for (int n = Frames(seconds, 0); n > 0; n--) Frame();
         }
 
         /// <summary>Moves the mouse to a screen point and holds or releases button 0 there.</summary>
@@ -72,7 +69,7 @@ namespace UnityEngine
         {
             Flush();
             frame++;
-            var live = Behaviours();
+            var live = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
             foreach (var b in live.Where(b => !b.awoken))
             {
                 b.awoken = true;
@@ -104,11 +101,6 @@ namespace UnityEngine
         {
             foreach (var g in dying.ToList()) Remove(g);
             dying.Clear();
-        }
-
-        static List<MonoBehaviour> Behaviours()
-        {
-            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
         }
 
         static void Physics()
@@ -143,10 +135,7 @@ namespace UnityEngine
             foreach (var b in self.gameObject.components.OfType<MonoBehaviour>()) Call(b, "OnCollisionEnter", c);
         }
 
-        static void Call(Component target, string name, params object[] args)
-        {
-            Find(target, name)?.Invoke(target, args);
-        }
+        static void Call(Component target, string name, params object[] args) => Find(target, name)?.Invoke(target, args);
 
         internal static void Start(Component owner, string name, IEnumerator routine)
         {
@@ -162,24 +151,16 @@ namespace UnityEngine
                 tasks.Remove(t);
                 return;
             }
-            var wait = t.routine.Current as WaitForSeconds;
-            t.due = frame + Math.Max(1, (int)Math.Round((wait == null ? 0 : wait.seconds) / Time.fixedDeltaTime));
+            t.due = frame + Frames((t.routine.Current as WaitForSeconds)?.seconds ?? 0, 1);
         }
 
-        internal static void Invoke(Component owner, string name, float delay)
-        {
-            tasks.Add(new Task { owner = owner, name = name, due = frame + Math.Max(1, (int)Math.Round(delay / Time.fixedDeltaTime)) });
-        }
+        static int Frames(float seconds, int least) => Math.Max(least, (int)Math.Round(seconds / Time.fixedDeltaTime));
 
-        internal static void Stop(Component owner, string name, bool routines)
-        {
-            tasks.RemoveAll(t => t.owner == owner && t.name == name && (t.routine != null) == routines);
-        }
+        internal static void Invoke(Component owner, string name, float delay) => tasks.Add(new Task { owner = owner, name = name, due = frame + Frames(delay, 1) });
 
-        internal static void Destroy(GameObject g)
-        {
-            dying.Add(g);
-        }
+        internal static void Stop(Component owner, string name, bool routines) => tasks.RemoveAll(t => t.owner == owner && t.name == name && (t.routine != null) == routines);
+
+        internal static void Destroy(GameObject g) => dying.Add(g);
 
         static void Remove(GameObject g)
         {
@@ -210,10 +191,7 @@ namespace UnityEngine
             if (obj is GameObject g) Engine.Destroy(g);
         }
 
-        public static GameObject Instantiate(GameObject original)
-        {
-            return original.Copy(null);
-        }
+        public static GameObject Instantiate(GameObject original) => original.Copy(null);
     }
 
     public class GameObject : Object
@@ -230,25 +208,13 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public bool activeInHierarchy
-        {
-            get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
-        }
+        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public void SetActive(bool value)
-        {
-            activeSelf = value;
-        }
+        public void SetActive(bool value) => activeSelf = value;
 
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
+        public bool CompareTag(string t) => tag == t;
 
-        public T GetComponent<T>()
-        {
-            return components.OfType<T>().FirstOrDefault();
-        }
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T AddComponent<T>() where T : Component, new()
         {
@@ -274,15 +240,9 @@ namespace UnityEngine
     {
         public GameObject gameObject;
 
-        public Transform transform
-        {
-            get { return gameObject.transform; }
-        }
+        public Transform transform => gameObject.transform;
 
-        public T GetComponent<T>()
-        {
-            return gameObject.GetComponent<T>();
-        }
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         internal virtual Component Copy(GameObject owner)
         {
@@ -299,15 +259,9 @@ namespace UnityEngine
         public Transform parent;
         internal List<Transform> children = new List<Transform>();
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
+        public int childCount => children.Count;
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
+        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform p)
         {
@@ -328,30 +282,15 @@ namespace UnityEngine
             return b;
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            Engine.Invoke(this, methodName, time);
-        }
+        public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
 
-        public void CancelInvoke(string methodName)
-        {
-            Engine.Stop(this, methodName, false);
-        }
+        public void CancelInvoke(string methodName) => Engine.Stop(this, methodName, false);
 
-        public void StartCoroutine(string methodName)
-        {
-            Engine.Start(this, methodName, (IEnumerator)Engine.Find(this, methodName).Invoke(this, null));
-        }
+        public void StartCoroutine(string methodName) => Engine.Start(this, methodName, (IEnumerator)Engine.Find(this, methodName).Invoke(this, null));
 
-        public void StartCoroutine(IEnumerator routine)
-        {
-            Engine.Start(this, null, routine);
-        }
+        public void StartCoroutine(IEnumerator routine) => Engine.Start(this, null, routine);
 
-        public void StopCoroutine(string methodName)
-        {
-            Engine.Stop(this, methodName, true);
-        }
+        public void StopCoroutine(string methodName) => Engine.Stop(this, methodName, true);
     }
 
     public class Rigidbody : Component
@@ -366,24 +305,15 @@ namespace UnityEngine
             set { v = value; }
         }
 
-        public void AddForce(Vector3 force)
-        {
-            v = v + force * (Time.fixedDeltaTime / mass);
-        }
+        public void AddForce(Vector3 force) => v = v + force * (Time.fixedDeltaTime / mass);
     }
 
     public class Camera : Component
     {
-        public static Camera main
-        {
-            get { return Engine.objects.First(o => o.CompareTag("MainCamera")).GetComponent<Camera>(); }
-        }
+        public static Camera main => Engine.objects.First(o => o.CompareTag("MainCamera")).GetComponent<Camera>();
 
         /// <summary>Orthographic: 100 screen pixels to a world unit.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 p)
-        {
-            return transform.position + new Vector3(p.x, p.y, 0) * 0.01f;
-        }
+        public Vector3 ScreenToWorldPoint(Vector3 p) => transform.position + new Vector3(p.x, p.y, 0) * 0.01f;
     }
 
     public class Material
@@ -395,10 +325,7 @@ namespace UnityEngine
     {
         Material own;
 
-        public Material material
-        {
-            get { return own ?? (own = new Material()); }
-        }
+        public Material material => own ?? (own = new Material());
     }
 
     public struct ContactPoint
@@ -423,10 +350,7 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            return (float)(Math.Atan2(from.x * to.y - from.y * to.x, from.x * to.x + from.y * to.y) * 180 / Math.PI);
-        }
+        public static float SignedAngle(Vector2 from, Vector2 to) => (float)(Math.Atan2(from.x * to.y - from.y * to.x, from.x * to.x + from.y * to.y) * 180 / Math.PI);
     }
 
     public struct Vector3
@@ -441,40 +365,22 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public float magnitude
-        {
-            get { return (float)Math.Sqrt(x * x + y * y + z * z); }
-        }
+        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
         public Vector3 normalized
         {
             get { float m = magnitude; return m > 1e-5f ? this * (1 / m) : zero; }
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-        }
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
-        public static Vector3 operator -(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        }
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 
-        public static Vector3 operator *(Vector3 a, float f)
-        {
-            return new Vector3(a.x * f, a.y * f, a.z * f);
-        }
+        public static Vector3 operator *(Vector3 a, float f) => new Vector3(a.x * f, a.y * f, a.z * f);
 
-        public static Vector3 Reflect(Vector3 v, Vector3 n)
-        {
-            return v - n * (2 * (v.x * n.x + v.y * n.y + v.z * n.z));
-        }
+        public static Vector3 Reflect(Vector3 v, Vector3 n) => v - n * (2 * (v.x * n.x + v.y * n.y + v.z * n.z));
 
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
-        }
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
     }
 
     public struct Color
@@ -493,15 +399,9 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public static float Min(float a, float b)
-        {
-            return Math.Min(a, b);
-        }
+        public static float Min(float a, float b) => Math.Min(a, b);
 
-        public static float Clamp(float value, float min, float max)
-        {
-            return Math.Clamp(value, min, max);
-        }
+        public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
     }
 
     public static class Random
@@ -509,18 +409,12 @@ namespace UnityEngine
         static readonly System.Random random = new System.Random();
 
         /// <summary>min inclusive, max exclusive; min when max &lt;= min.</summary>
-        public static int Range(int min, int max)
-        {
-            return max <= min ? min : random.Next(min, max);
-        }
+        public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
     }
 
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Console.WriteLine(message);
-        }
+        public static void Log(object message) => Console.WriteLine(message);
     }
 
     public static class Time
@@ -535,30 +429,15 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static Vector3 mousePosition
-        {
-            get { return Engine.mouse; }
-        }
+        public static Vector3 mousePosition => Engine.mouse;
 
-        public static bool GetMouseButtonDown(int button)
-        {
-            return Engine.downFrame == Engine.frame;
-        }
+        public static bool GetMouseButtonDown(int button) => Engine.downFrame == Engine.frame;
 
-        public static bool GetMouseButton(int button)
-        {
-            return Engine.held;
-        }
+        public static bool GetMouseButton(int button) => Engine.held;
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return Engine.upFrame == Engine.frame;
-        }
+        public static bool GetMouseButtonUp(int button) => Engine.upFrame == Engine.frame;
 
-        public static bool GetKeyDown(KeyCode k)
-        {
-            return Engine.key == k && Engine.keyFrame == Engine.frame;
-        }
+        public static bool GetKeyDown(KeyCode k) => Engine.key == k && Engine.keyFrame == Engine.frame;
     }
 
     /// <summary>Kept in PlayerPrefs.txt in the working folder, so progress outlives a restart.</summary>
@@ -567,20 +446,11 @@ namespace UnityEngine
         const string file = "PlayerPrefs.txt";
         static Dictionary<string, int> values;
 
-        static Dictionary<string, int> Values
-        {
-            get
-            {
-                return values ?? (values = File.Exists(file)
-                    ? File.ReadAllLines(file).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
-                    : new Dictionary<string, int>());
-            }
-        }
+        static Dictionary<string, int> Values => values ?? (values = File.Exists(file)
+            ? File.ReadAllLines(file).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
+            : new Dictionary<string, int>());
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out int v) ? v : defaultValue;
-        }
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out int v) ? v : defaultValue;
 
         public static void SetInt(string key, int value)
         {
@@ -591,7 +461,7 @@ namespace UnityEngine
         public static void DeleteAll()
         {
             values = new Dictionary<string, int>();
-            File.WriteAllLines(file, new string[0]);
+            File.WriteAllText(file, "");
         }
     }
 
@@ -599,10 +469,7 @@ namespace UnityEngine
     {
         internal float seconds;
 
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
     public class HideInInspector : Attribute

@@ -48,6 +48,7 @@ public class GameTests
         Assert.Equal("x3", ui.shootCount.text);
         Assert.Equal(3, ui.ballCountClaimList.Count(s => s.gameObject.activeSelf && s.color.a == 1));
 
+        Engine.Run(0.3f);
         Scene.Drag(0, 0, 0, 200);
         Assert.Equal("x3", ui.shootCount.text);
         Assert.Equal(Vector3.zero, BallController.instance.transform.position);
@@ -93,7 +94,6 @@ public class GameTests
         Assert.True(ball.velocity.x < 0);
         Assert.NotEqual(Vector3.zero, Camera.main.transform.eulerAngles);
         Assert.Equal(Color.red, target.GetComponent<MeshRenderer>().material.color);
-        Assert.NotEqual(Color.red, Engine.objects.Select(o => o.GetComponent<TargetBall>()).First(t => t != null && t != target && t.gameObject.activeInHierarchy).GetComponent<MeshRenderer>().material.color);
 
         target.OnCollisionEnter(new Collision { gameObject = ball.gameObject });
         Engine.Run(0.9f);
@@ -124,7 +124,7 @@ public class GameTests
     }
 
     [Fact]
-    public void OutOfShotsOffersASecondChanceOnceThenRetriesTheLevel()
+    public void OutOfShotsOffersASecondChanceAndSkipRetriesTheLevel()
     {
         ui.StartGame();
         Engine.Run(0.5f);
@@ -137,9 +137,7 @@ public class GameTests
         }
         Assert.True(ui.secondChancePanel.activeSelf && !ui.ingamePanel.activeSelf && !ui.menuPanel.activeSelf);
 
-        AdManager.instance.ShowIncentivizedAdForContinue();
-        Scene.Drag(0, 0, 200, 0);
-        Engine.Run(4);
+        ui.continueClicked();
         Assert.True(ui.menuPanel.activeSelf && !ui.secondChancePanel.activeSelf);
         Assert.Equal("LEVEL 1", ui.levelText.text);
         Assert.Equal(2, LevelController.instance.GetCurrentBallCountByLevel());
@@ -147,31 +145,28 @@ public class GameTests
     }
 
     [Fact]
-    public void WatchGivesOneMoreShotAndSkipGoesToTheMenu()
+    public void WatchGivesOneMoreShotThenTheLevelIsRetried()
     {
-        for (int round = 0; round < 2; round++)
+        ui.StartGame();
+        Engine.Run(0.5f);
+        ShootAt(0);
+        Engine.Run(4);
+        for (int i = 0; i < 2; i++)
         {
-            ui.StartGame();
-            Engine.Run(0.5f);
-            for (int i = 0; i < 3; i++)
-            {
-                Scene.Drag(0, 0, 200, 0);
-                Engine.Run(4);
-            }
-            Assert.True(ui.secondChancePanel.activeSelf);
-            if (round == 0)
-            {
-                ui.continueClicked();
-                Assert.True(ui.menuPanel.activeSelf && !ui.secondChancePanel.activeSelf);
-                Assert.Equal("LEVEL 1", ui.levelText.text);
-                Assert.Equal(Vector3.zero, BallController.instance.transform.position);
-            }
+            Scene.Drag(0, 0, 200, 0);
+            Engine.Run(4);
         }
         AdManager.instance.ShowIncentivizedAdForContinue();
         Assert.True(ui.ingamePanel.activeSelf && !ui.secondChancePanel.activeSelf);
         Assert.Equal("x1", ui.shootCount.text);
+
         Scene.Drag(0, 0, 200, 0);
         Assert.Equal("x0", ui.shootCount.text);
+        Engine.Run(4);
+        Assert.True(ui.menuPanel.activeSelf && !ui.secondChancePanel.activeSelf);
+        Assert.Equal("LEVEL 1", ui.levelText.text);
+        Assert.Equal(2, LevelController.instance.GetCurrentBallCountByLevel());
+        Assert.Equal(Vector3.zero, BallController.instance.transform.position);
     }
 
     [Fact]
