@@ -93,6 +93,7 @@ public class UIController : MonoBehaviour {
 
 		menuPanel.SetActive(true);
 		ingamePanel.SetActive(false);
+		GameController.instance.gameState = GameState.Menu;
 
 		// An ad is shown each time the main menu opens, both after a win and after a loss.
 		AdManager.instance.showAd();

@@ -123,8 +123,10 @@ public class GameTests
         Assert.Equal(Vector3.zero, BallController.instance.transform.position);
     }
 
-    [Fact]
-    public void OutOfShotsOffersASecondChanceAndSkipRetriesTheLevel()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void OutOfShotsOffersASecondChanceThenSkipOrAWatchedShotRetriesTheLevel(bool watch)
     {
         ui.StartGame();
         Engine.Run(0.5f);
@@ -136,34 +138,21 @@ public class GameTests
             Engine.Run(4);
         }
         Assert.True(ui.secondChancePanel.activeSelf && !ui.ingamePanel.activeSelf && !ui.menuPanel.activeSelf);
-
-        ui.continueClicked();
-        Assert.True(ui.menuPanel.activeSelf && !ui.secondChancePanel.activeSelf);
-        Assert.Equal("LEVEL 1", ui.levelText.text);
-        Assert.Equal(2, LevelController.instance.GetCurrentBallCountByLevel());
-        Assert.Equal(Vector3.zero, BallController.instance.transform.position);
-    }
-
-    [Fact]
-    public void WatchGivesOneMoreShotThenTheLevelIsRetried()
-    {
-        ui.StartGame();
-        Engine.Run(0.5f);
-        ShootAt(0);
-        Engine.Run(4);
-        for (int i = 0; i < 2; i++)
+        if (watch)
         {
+            AdManager.instance.ShowIncentivizedAdForContinue();
+            Assert.True(ui.ingamePanel.activeSelf && !ui.secondChancePanel.activeSelf);
+            Assert.Equal("x1", ui.shootCount.text);
             Scene.Drag(0, 0, 200, 0);
+            Assert.Equal("x0", ui.shootCount.text);
             Engine.Run(4);
         }
-        AdManager.instance.ShowIncentivizedAdForContinue();
-        Assert.True(ui.ingamePanel.activeSelf && !ui.secondChancePanel.activeSelf);
-        Assert.Equal("x1", ui.shootCount.text);
-
-        Scene.Drag(0, 0, 200, 0);
-        Assert.Equal("x0", ui.shootCount.text);
-        Engine.Run(4);
+        else
+        {
+            ui.continueClicked();
+        }
         Assert.True(ui.menuPanel.activeSelf && !ui.secondChancePanel.activeSelf);
+        Assert.Equal(GameState.Menu, GameController.instance.gameState);
         Assert.Equal("LEVEL 1", ui.levelText.text);
         Assert.Equal(2, LevelController.instance.GetCurrentBallCountByLevel());
         Assert.Equal(Vector3.zero, BallController.instance.transform.position);
