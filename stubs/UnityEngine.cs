@@ -121,7 +121,7 @@ namespace UnityEngine
                     Vector3 d = a.transform.position - b.transform.position;
                     if (d.magnitude >= (a.transform.localScale.x + b.transform.localScale.x) / 2) continue;
                     now.Add((a, b));
-                    if (touching.Contains((a, b)) || touching.Contains((b, a))) continue;
+                    if (touching.Contains((a, b))) continue;
                     Hit(a, b, d.normalized);
                     Hit(b, a, d.normalized * -1);
                 }
