@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-const string actions = "actions: play | drag X1 Y1 X2 Y2 | wait S | watch | skip | key Q|L";
+const string actions = "actions: play | drag X1 Y1 X2 Y2 | wait S | watch | close | skip | key Q|L";
 Scene.Build();
 Show();
 string line;
@@ -20,6 +20,10 @@ while ((line = Console.ReadLine()) != null)
         {
             case "play": Press(ui.menuPanel, ui.StartGame); break;
             case "watch": Press(ui.secondChancePanel, AdManager.instance.ShowIncentivizedAdForContinue); break;
+            case "close":
+                Heyzap.HZIncentivizedAd.closeEarly = true;
+                Press(ui.secondChancePanel, AdManager.instance.ShowIncentivizedAdForContinue);
+                break;
             case "skip": Press(ui.secondChancePanel, ui.continueClicked); break;
             case "drag" when w.Length == 5:
                 var p = w.Skip(1).Select(float.Parse).ToArray();

@@ -46,6 +46,12 @@ public class AdManager : MonoBehaviour {
                 onIncentivizedAdSuccess();
 
             }
+            if (adState.Equals("incentivized_result_incomplete"))
+            {
+                // Closed before the end: no reward, but the next video is fetched so a second chance
+                // can be offered again.
+                fetchIncentivizedAd();
+            }
             if (adState.Equals("available"))
             {
                 // This is the state that is fired when an ad is fetched and available for display
@@ -78,8 +84,8 @@ public class AdManager : MonoBehaviour {
 
         if (HAS_ACCEPTED_GDPR == 0)
         {
-            HAS_ACCEPTED_GDPR = 1;
-            HeyzapAds.SetGdprConsent(true);
+            // The user has not accepted, so consent is withheld.
+            HeyzapAds.SetGdprConsent(false);
         }
     }
 

@@ -57,7 +57,7 @@ public class LevelController : MonoBehaviour {
 		int randInt = currentLevel;
 		// Once the player passes the authored list, a random level from index 30 upward is chosen;
 		// a retry reuses the last one.
-		if(currentLevel >= levels.Count)
+		if(currentLevel > levels.Count)
 		{
 			if(!isNewLevelRequested)
 			{
@@ -102,7 +102,7 @@ public class LevelController : MonoBehaviour {
 			return 0;
 		}
 		// Random repeat levels get one shot fewer, but never drop below 2.
-		if(currentLevel >= levels.Count && currentInfo.shootCount > 2)
+		if(currentLevel > levels.Count && currentInfo.shootCount > 2)
 		{
 			return currentInfo.shootCount -1;
 		}

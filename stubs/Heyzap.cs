@@ -52,6 +52,8 @@ namespace Heyzap
         public delegate void AdDisplayListener(string adState, string adTag);
         static bool loaded;
         static AdDisplayListener listener;
+        /// <summary>Set by the host when the player closes the next video before it ends.</summary>
+        public static bool closeEarly;
 
         public static void SetDisplayListener(AdDisplayListener l) => listener = l;
 
@@ -66,10 +68,11 @@ namespace Heyzap
         public static void Show()
         {
             loaded = false;
-            Console.WriteLine("[ad] rewarded video plays");
+            Console.WriteLine("[ad] rewarded video plays" + (closeEarly ? ", closed early" : ""));
             listener?.Invoke("show", null);
-            listener?.Invoke("incentivized_result_complete", null);
+            listener?.Invoke(closeEarly ? "incentivized_result_incomplete" : "incentivized_result_complete", null);
             listener?.Invoke("hide", null);
+            closeEarly = false;
         }
     }
 }

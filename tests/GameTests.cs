@@ -140,6 +140,9 @@ public class GameTests
         Assert.True(ui.secondChancePanel.activeSelf && !ui.ingamePanel.activeSelf && !ui.menuPanel.activeSelf);
         if (watch)
         {
+            Heyzap.HZIncentivizedAd.closeEarly = true;
+            AdManager.instance.ShowIncentivizedAdForContinue();
+            Assert.True(ui.secondChancePanel.activeSelf);
             AdManager.instance.ShowIncentivizedAdForContinue();
             Assert.True(ui.ingamePanel.activeSelf && !ui.secondChancePanel.activeSelf);
             Assert.Equal("x1", ui.shootCount.text);
@@ -159,14 +162,15 @@ public class GameTests
     }
 
     [Fact]
-    public void AdsKeepTheirCooldownsAndConsentIsAskedOnce()
+    public void AdsKeepTheirCooldownsAndConsentIsNotGrantedUnasked()
     {
         var output = new StringWriter();
         Console.SetOut(output);
         PlayerPrefs.DeleteAll();
         Scene.Build();
         Scene.Build();
-        Assert.Single(output.ToString().Split('\n'), l => l.Contains("GDPR consent: True"));
+        Assert.DoesNotContain("GDPR consent: True", output.ToString());
+        Assert.Contains("GDPR consent: False", output.ToString());
         Assert.Contains("banner shows at the bottom", output.ToString());
 
         var ads = AdManager.instance;
@@ -218,9 +222,9 @@ public class GameTests
             {
                 levels.LoadCurrentLevel(true);
                 int index = levels.levels.IndexOf(levels.currentInfo);
-                Assert.True(level == 9 ? index == 8 : index >= 29, "level " + level + " loaded " + (index + 1));
+                Assert.True(level == 9 || level == 32 ? index == level - 1 : index >= 29, "level " + level + " loaded " + (index + 1));
                 int shots = levels.currentInfo.shootCount;
-                Assert.Equal(level >= 32 ? Math.Max(2, shots - 1) : shots, levels.GetShootCountByLevel());
+                Assert.Equal(level > 32 ? Math.Max(2, shots - 1) : shots, levels.GetShootCountByLevel());
                 levels.LoadCurrentLevel(false);
                 Assert.Equal(index, levels.levels.IndexOf(levels.currentInfo));
             }
