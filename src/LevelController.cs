@@ -31,7 +31,7 @@ public class LevelController : MonoBehaviour {
 		}
 	}
 
-	GameObject cLevel;
+	GameObject levelObject;
 
 	void Awake()
 	{
@@ -54,20 +54,20 @@ public class LevelController : MonoBehaviour {
 
 	public void LoadCurrentLevel(bool isNewLevelRequested) {
 		
-		int randInt = currentLevel;
+		int levelToLoad = currentLevel;
 		// Once the player passes the authored list, a random level from index 30 upward is chosen;
 		// a retry reuses the last one.
 		if(currentLevel > levels.Count)
 		{
 			if(!isNewLevelRequested)
 			{
-				randInt = lastLoadedLevel;
+				levelToLoad = lastLoadedLevel;
 
 			}else
 			{
 				// Random.Range with ints excludes the upper bound, so this gives 30 to
 				// levels.Count inclusive.
-				randInt = Random.Range(30,levels.Count + 1);
+				levelToLoad = Random.Range(30,levels.Count + 1);
 			}
 		}
 
@@ -77,22 +77,22 @@ public class LevelController : MonoBehaviour {
 
 			if(!isNewLevelRequested)
 			{
-				randInt = lastLoadedLevel;
+				levelToLoad = lastLoadedLevel;
 
 			}else
 			{
-				randInt = Random.Range(30,levels.Count + 1);
+				levelToLoad = Random.Range(30,levels.Count + 1);
 			}
 
 		}
 
 
-		lastLoadedLevel = randInt;
-		Object.Destroy(cLevel);
-		// randInt is 1-based, hence the minus one.
-		currentInfo = levels[randInt - 1];
-		cLevel = Instantiate(currentInfo.level);
-		cLevel.SetActive(true);
+		lastLoadedLevel = levelToLoad;
+		Object.Destroy(levelObject);
+		// levelToLoad is 1-based, hence the minus one.
+		currentInfo = levels[levelToLoad - 1];
+		levelObject = Instantiate(currentInfo.level);
+		levelObject.SetActive(true);
 	}
 
 	public int GetShootCountByLevel()
@@ -111,16 +111,16 @@ public class LevelController : MonoBehaviour {
 
 	public int GetCurrentBallCountByLevel()
 	{
-		if(cLevel == null)
+		if(levelObject == null)
 		{
 			return 0;
 		}
 
 		// Only direct children carrying TargetBall count as targets.
-		int childCount = cLevel.transform.childCount;
+		int childCount = levelObject.transform.childCount;
 		int ballCount = 0;
 		for (int i = 0; i < childCount; i++) {
-			if(cLevel.transform.GetChild(i).GetComponent<TargetBall>() != null)
+			if(levelObject.transform.GetChild(i).GetComponent<TargetBall>() != null)
 			{
 				ballCount++;
 			}
