@@ -76,7 +76,7 @@ public class UIController : MonoBehaviour {
 				ballCountClaimList[i].color = new Color(53.0f/255.0f,14.0f/255.0f,14.0f/255.0f,105.0f/255.0f);
 			}else
 			{
-				ballCountClaimList[i].color = new Color(1f,1f,1f,1f);
+				ballCountClaimList[i].color = Color.white;
 			}
 
 		}

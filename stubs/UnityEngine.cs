@@ -387,6 +387,7 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public static readonly Color red = new Color(1, 0, 0, 1);
+        public static readonly Color white = new Color(1, 1, 1, 1);
 
         public Color(float r, float g, float b, float a)
         {
